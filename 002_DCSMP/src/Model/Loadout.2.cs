@@ -7,6 +7,7 @@ using static DCSMP.DB.AircraftDB;
 using DCSMP.DB.Units;
 using Newtonsoft.Json;
 using System.ComponentModel;
+using DCSMP.Utility;
 
 namespace DCSMP.Model
 {

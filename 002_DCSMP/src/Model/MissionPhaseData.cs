@@ -8,8 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DCSMP.DB;
-using DCSMP.DB.AircraftDB;
-using DCSMP.DB.Attributes;
+using static DCSMP.DB.AircraftDB;
 using DCSMP.DB.Units;
 using Newtonsoft.Json;
 
