@@ -524,12 +524,13 @@ namespace DCSMP.DB
             }
 
             /// <summary>
-            /// Copies an existing loadout under a new name. IsReadOnly stays false, so
-            /// SaveDefaultLoadouts will write the copy.
+            /// Copies an existing loadout, units loaded included, under a new name. IsReadOnly
+            /// stays false, so SaveDefaultLoadouts will write the copy.
             /// </summary>
             public DefaultLoadout(Loadout l, string name) : base(l)
             {
                 this.Name = name;
+                CopyOrdnanceDataFrom(l);
             }
 
 

@@ -261,8 +261,8 @@ namespace DCSMP.Model
         /// <returns></returns>
         public Altitude GetPressAlt(Altitude alt)
         {
-            // Adds 1000 ft for each inHg of QNH to the given altitude.
-            return alt + new Altitude((1000 * QNH.getInUnit(PressureUnit.inHg)), LengthUnit.ft);
+            // Adds 1000 ft for each inHg that QNH is below standard pressure.
+            return alt + new Altitude((1000 * (29.92 - QNH.getInUnit(PressureUnit.inHg))), LengthUnit.ft);
         }
 
         protected void OnMeteoChanged(string name)

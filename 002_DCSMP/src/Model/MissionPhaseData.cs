@@ -679,8 +679,7 @@ namespace DCSMP.Model
                 {
                     return Speed.ZERO;
                 }
-                // Both wind properties call GetHeadWind with the same arguments.
-                return Meteo.GetHeadWind(_Heading.Value, DestAltitude);
+                return Meteo.GetCrossWind(_Heading.Value, DestAltitude);
             }
         }
         [JsonIgnore]

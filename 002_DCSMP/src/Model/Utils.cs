@@ -73,7 +73,7 @@ namespace DCSMP.Model
 		public static Temperature GetSLTemperature(Temperature oat, Altitude alt)
 		{
 			double ground = GetGroundTemperature(oat.getInUnit(TemperatureUnit.C), alt.getInUnit(LengthUnit.m));
-			return new Temperature(ground + ZERO_K, TemperatureUnit.C);
+			return new Temperature(ground, TemperatureUnit.C);
 		}
 
 		public static Altitude GetPressureAltitude(Altitude indicated_alt, Pressure qnh)
@@ -85,11 +85,11 @@ namespace DCSMP.Model
 			return new Altitude(val, LengthUnit.ft);
 		}
 
-		public static Altitude GetDensityAltitude(Altitude pressure_alt, Pressure p)
+		public static Altitude GetDensityAltitude(Altitude pressure_alt, Temperature oat)
 		{
 			double val = GetDAFromPA(
 						pressure_alt.getInUnit(LengthUnit.ft),
-						p.getInUnit(PressureUnit.inHg)
+						oat.getInUnit(TemperatureUnit.C)
 						);
 			return new Altitude(val, LengthUnit.ft);
 		}
@@ -161,7 +161,7 @@ namespace DCSMP.Model
 		*/
 		private static double GetDAFromPA(double palt_ft, double oat_C)
 		{
-			double oac = GetOATTemperature(TStandard_0ft_C, palt_ft);
+			double oac = GetOATTemperature(TStandard_0ft_C, new Length(palt_ft, LengthUnit.ft).getInUnit(LengthUnit.m)) + ZERO_K;
 			// Density altitude rises 120 ft per °C of deviation from the standard temperature at
 			// the pressure altitude.
 			double da = palt_ft + 120 * (oat_C - oac);
@@ -237,7 +237,7 @@ namespace DCSMP.Model
 		// alt_m: the altitude of the aircraft above SL
 		public static double GetGroundTemperature(double oat_C, double alt_m)
 		{
-			double world_at_alt_c = AirTemperature(alt_m);
+			double world_at_alt_c = AirTemperature(alt_m) + ZERO_K;
 			// when on the ground, the thermometer returns the actual world gorund temperature (ground_C)
 			double ground_C = oat_C - world_at_alt_c + TStandard_0ft_C;
 			return ground_C;
@@ -334,18 +334,18 @@ namespace DCSMP.Model
 
 		public static Length RadiusOfTurn(Speed tas, double bank_deg)
 		{
-			double kph = tas.getInUnit(SpeedUnit.km_h);
+			double kts = tas.getInUnit(SpeedUnit.kts);
 			// Example: 11.23 * tan(30°) ≈ 6.48 is the divisor, and a bank of 0° makes the tangent
 			// zero and the radius infinite.
-			double ratio = (kph * kph) / (11.23 * Math.Tan(bank_deg * Math.PI / 180));
+			double ratio = (kts * kts) / (11.23 * Math.Tan(bank_deg * Math.PI / 180));
 			return new Length(ratio, LengthUnit.ft);
 		}
 		public static double RateOfTurn_DegS(Speed tas, double bank_deg)
         {
-			double kph = tas.getInUnit(SpeedUnit.km_h);
+			double kts = tas.getInUnit(SpeedUnit.kts);
 			double r_ft = RadiusOfTurn(tas, bank_deg).getInUnit(LengthUnit.ft);
 			// A zero radius, which comes from a speed of zero, makes this division yield NaN.
-			return 96.7 * kph / r_ft;
+			return 96.7 * kts / r_ft;
 		}
 	}
 }
