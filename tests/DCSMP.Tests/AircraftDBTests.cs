@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Text;
 using DCSMP.DB;
 using DCSMP.DB.Units;
 using Xunit;
@@ -31,16 +29,12 @@ namespace DCSMP.Tests
         [Fact]
         public void UnknownLauncherIsSkipped()
         {
-            string xml = "<Aircrafts><Aircraft Id='DB-TEST' Description='t' WeightLbs='1' MTOW='2' MLW='2' " +
-                         "AsymLoadLimitTO='1' AsymLoadLimitFTO='1' AsymLoadLimitLD='1'>" +
-                         "<Store Id='E' Description='e' Stations='S' Launchers='NOPE' />" +
-                         "<Station Id='S' Description='s' MaxWeightLbs='1' PositionX='0' DefaultStore='E' />" +
-                         "</Aircraft></Aircrafts>";
+            AircraftDB.Aircraft ac = Sample.LoadXml("DB-TEST",
+                "<Store Id='E' Description='e' Stations='S' Launchers='PYLON,NOPE' />" +
+                "<Store Id='PYLON' Description='p' Stations='S' />" +
+                "<Station Id='S' Description='s' MaxWeightLbs='1' PositionX='0' DefaultStore='E' />");
 
-            var ids = AircraftDB.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
-
-            Assert.Equal(new[] { "DB-TEST" }, ids);
-            Assert.Empty(AircraftDB.GetAircraft("DB-TEST").Stores["E"].Launchers);
+            Assert.Equal(new[] { "PYLON" }, ac.Stores["E"].Launchers.Select(o => o.Id));
         }
     }
 }

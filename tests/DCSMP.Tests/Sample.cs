@@ -1,8 +1,14 @@
 using System;
+using System.IO;
+using System.Text;
 using System.Threading;
 using DCSMP.Applications.MissionPlanner;
 using DCSMP.DB;
 using MissionExample;
+using Xunit;
+
+// AircraftDB and the planner registry are process-wide dictionaries.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DCSMP.Tests
 {
@@ -19,6 +25,23 @@ namespace DCSMP.Tests
         });
 
         public static AircraftDB.Aircraft Aircraft => aircraft.Value;
+
+        public static MissionPlanner NewPlanner()
+        {
+            return MissionPlanner.GetPlannerInstance(Aircraft.Id);
+        }
+
+        /// <summary>
+        /// Loads one more aircraft, with the attributes AircraftDB requires, around the given
+        /// Store, Station and Loadouts elements.
+        /// </summary>
+        public static AircraftDB.Aircraft LoadXml(string id, string body)
+        {
+            string xml = "<Aircrafts><Aircraft Id='" + id + "' Description='t' WeightLbs='1' MTOW='2' MLW='2' " +
+                         "AsymLoadLimitTO='1' AsymLoadLimitFTO='1' AsymLoadLimitLD='1'>" + body + "</Aircraft></Aircrafts>";
+            AircraftDB.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+            return AircraftDB.GetAircraft(id);
+        }
 
         /// <summary>
         /// Runs the edit and waits for the recalculation it schedules.
