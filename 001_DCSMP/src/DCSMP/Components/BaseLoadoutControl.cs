@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 using ControlLib;
 using DCSMP.Applications.MissionPlanner;
 using DCSMP.DB;
-using DCSMP.DB.AircraftDB;
+using static DCSMP.DB.AircraftDB;
 using DCSMP.DB.Units;
 using DCSMP.Model;
 using DCSMPControls.Components;

@@ -35,7 +35,7 @@ namespace DCSMP.Components
             double val1 = meteo.QNH.getInUnit(aircraft.DefaultPressureUnit);
             // Inches of mercury keep two decimals, e.g. 29.92; other pressure units are cut to
             // whole numbers by the int cast, e.g. 1013.7 shows as 1013.
-            if (aircraft.DefaultPressureUnit == DB.Units.PressureUnit.INCHES_OF_MERCURY)
+            if (aircraft.DefaultPressureUnit == DB.Units.PressureUnit.inHg)
             {
                 // Ground temperature is truncated toward zero, so -3.7 shows as -3.
                 return string.Format("QNH:{0:0.00} GT:{1} Wind:\"{2}\"", val1, (int)meteo.GroundTemp.getInUnit(aircraft.DefaultTemperatureUnit), meteo.WindLayers);

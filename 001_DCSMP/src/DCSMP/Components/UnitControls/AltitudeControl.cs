@@ -67,14 +67,14 @@ namespace DCSMP.Components.UnitControls
             // with a cap of 99999.
             switch (unit)
             {
-                case DCSMP.DB.Units.LengthUnit.HUNDRED_FEET:
-                case DCSMP.DB.Units.LengthUnit.KILOMETER:
+                case DCSMP.DB.Units.LengthUnit.NM:
+                case DCSMP.DB.Units.LengthUnit.km:
                     this.PART_UpDown.DecimalPlaces = 2;
                     this.PART_UpDown.Increment = 1.0 / 10;
                     this.PART_UpDown.MaxValue = 9999.9;
                     break;
-                case DCSMP.DB.Units.LengthUnit.FEET:
-                case DCSMP.DB.Units.LengthUnit.METER:
+                case DCSMP.DB.Units.LengthUnit.ft:
+                case DCSMP.DB.Units.LengthUnit.m:
                 default:
                     this.PART_UpDown.MaxValue = 99999;
                     this.PART_UpDown.DecimalPlaces = 0;

@@ -48,7 +48,7 @@ namespace DCSMP.Components.UnitControls
         {
             // Must come before base.OnApplyTemplate, which selects DefaultUnit in the unit box;
             // set afterwards, the initial selection would ignore it.
-            this.DefaultUnit = DCSMP.DB.Units.LengthUnit.KILOMETER;
+            this.DefaultUnit = DCSMP.DB.Units.LengthUnit.km;
             base.OnApplyTemplate();
             // MaxValue is not set here, so it stays at Double.MaxValue until a unit is selected.
             this.PART_UpDown.MinValue = 0;
@@ -68,14 +68,14 @@ namespace DCSMP.Components.UnitControls
             // with a cap of 99999.
             switch (unit)
             {
-                case DCSMP.DB.Units.LengthUnit.HUNDRED_FEET:
-                case DCSMP.DB.Units.LengthUnit.KILOMETER:
+                case DCSMP.DB.Units.LengthUnit.NM:
+                case DCSMP.DB.Units.LengthUnit.km:
                     this.PART_UpDown.DecimalPlaces = 2;
                     this.PART_UpDown.Increment = 1.0 / 10;
                     this.PART_UpDown.MaxValue = 9999.9;
                     break;
-                case DCSMP.DB.Units.LengthUnit.FEET:
-                case DCSMP.DB.Units.LengthUnit.METER:
+                case DCSMP.DB.Units.LengthUnit.ft:
+                case DCSMP.DB.Units.LengthUnit.m:
                 default:
                     this.PART_UpDown.MaxValue = 99999;
                     this.PART_UpDown.DecimalPlaces = 0;

@@ -78,14 +78,14 @@ namespace DCSMP.Components.UnitControls
             // with a cap of 99999.
             switch (unit)
             {
-                case LengthUnit.HUNDRED_FEET:
-                case LengthUnit.KILOMETER:
+                case LengthUnit.NM:
+                case LengthUnit.km:
                     this.PART_UpDown.DecimalPlaces = 2;
                     this.PART_UpDown.Increment = 1.0 / 10;
                     this.PART_UpDown.MaxValue = 9999.9;
                     break;
-                case LengthUnit.FEET:
-                case LengthUnit.METER:
+                case LengthUnit.ft:
+                case LengthUnit.m:
                 default:
                     this.PART_UpDown.MaxValue = 99999;
                     this.PART_UpDown.DecimalPlaces = 0;

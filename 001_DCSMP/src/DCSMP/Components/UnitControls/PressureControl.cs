@@ -62,19 +62,19 @@ namespace DCSMP.Components.UnitControls
             // 0.01 step. A unit not listed keeps the current limits.
             switch (unit)
             {
-                case DCSMP.DB.Units.PressureUnit.HECTO_PASCAL:
+                case DCSMP.DB.Units.PressureUnit.hPa:
                     this.PART_UpDown.DecimalPlaces = 0;
                     this.PART_UpDown.Increment = 1;
                     this.PART_UpDown.MinValue = 948;
                     this.PART_UpDown.MaxValue = 1083;
                     break;
-                case DCSMP.DB.Units.PressureUnit.INCHES_OF_MERCURY:
+                case DCSMP.DB.Units.PressureUnit.inHg:
                     this.PART_UpDown.DecimalPlaces = 2;
                     this.PART_UpDown.Increment = 1.0 / 100;
                     this.PART_UpDown.MinValue = 28.0;
                     this.PART_UpDown.MaxValue = 32.0;
                     break;
-                case DCSMP.DB.Units.PressureUnit.MILLIMETERS_OF_MERCURY:
+                case DCSMP.DB.Units.PressureUnit.mmHg:
                     this.PART_UpDown.DecimalPlaces = 0;
                     this.PART_UpDown.Increment = 1;
                     this.PART_UpDown.MinValue = 711;

@@ -62,19 +62,19 @@ namespace DCSMP.Components.UnitControls
             // limits.
             switch (unit)
             {
-                case DCSMP.DB.Units.SpeedUnit.KNOTS:
+                case DCSMP.DB.Units.SpeedUnit.kts:
                     this.PART_UpDown.DecimalPlaces = 0;
                     this.PART_UpDown.Increment = 1;
                     this.PART_UpDown.MinValue = 0;
                     this.PART_UpDown.MaxValue = 3000;
                     break;
-                case DCSMP.DB.Units.SpeedUnit.KM_PER_HOUR:
+                case DCSMP.DB.Units.SpeedUnit.km_h:
                     this.PART_UpDown.DecimalPlaces = 0;
                     this.PART_UpDown.Increment = 1;
                     this.PART_UpDown.MinValue = 0;
                     this.PART_UpDown.MaxValue = 1000;
                     break;
-                case DCSMP.DB.Units.SpeedUnit.MILES_PER_HOUR:
+                case DCSMP.DB.Units.SpeedUnit.m_s:
                     this.PART_UpDown.DecimalPlaces = 0;
                     this.PART_UpDown.Increment = 1;
                     this.PART_UpDown.MinValue = 0;

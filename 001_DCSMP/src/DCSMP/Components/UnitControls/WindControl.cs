@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using DCSMP.DB.Units;
-using DCSMP.DB.Interfaces;
 using ControlLib;
 using System.ComponentModel;
 
