@@ -54,15 +54,19 @@ namespace MissionExample
         /// <summary>
         /// Runs the edit, then waits for the recalculation that it schedules.
         /// </summary>
-        private static void WaitRecalc(MissionPlanner planner, Action edit)
+        public static void WaitRecalc(MissionPlanner planner, Action edit)
         {
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
                 MissionPlanner.RecalcFinisedHandler handler = (s, e) => done.Set();
                 planner.RecalcFinised += handler;
                 edit();
-                done.Wait(TimeSpan.FromSeconds(10));
+                bool finished = done.Wait(TimeSpan.FromSeconds(10));
                 planner.RecalcFinised -= handler;
+                if (!finished)
+                {
+                    throw new TimeoutException("No recalculation finished");
+                }
             }
         }
     }

@@ -38,7 +38,7 @@ namespace DCSMP.Tests
             takeoff.Loadout.CopyOrdnanceDataFrom(Sample.Aircraft.DefaultLoadouts.First(l => l.Name == profile));
             ExampleLeg leg = new ExampleLeg();
             ExampleLand land = new ExampleLand();
-            Sample.WaitRecalc(planner, () =>
+            Program.WaitRecalc(planner, () =>
             {
                 planner.State.MissionData.Add(takeoff);
                 planner.State.MissionData.Add(leg);
@@ -55,7 +55,7 @@ namespace DCSMP.Tests
             MissionPlanner planner = Sample.NewPlanner();
             var (takeoff, leg, land) = Plan(planner, "Strike", 1500);
 
-            Sample.WaitRecalc(planner, () => leg.OrdnanceFired["MK82"].Fired = 2);
+            Program.WaitRecalc(planner, () => leg.OrdnanceFired["MK82"].Fired = 2);
 
             Assert.Equal(4, leg.Loadout.Stations.Values.Where(s => s.OrdnanceId == "MK82").Sum(s => s.UnitsLoaded));
             Assert.Equal(2, land.Loadout.Stations.Values.Where(s => s.OrdnanceId == "MK82").Sum(s => s.UnitsLoaded));
@@ -72,14 +72,14 @@ namespace DCSMP.Tests
         {
             MissionPlanner planner = Sample.NewPlanner();
             var (takeoff, leg, land) = Plan(planner, "Ferry", 1000);
-            Sample.WaitRecalc(planner, () =>
+            Program.WaitRecalc(planner, () =>
             {
                 takeoff.Loadout.Stations["L"].Fuel = new Weight(2040, WeightUnit.lb);
                 takeoff.Loadout.Stations["R"].Fuel = new Weight(2040, WeightUnit.lb);
             });
             Assert.Equal(4080, Lb(leg.Loadout.GetTotExtFuel()), 1);
 
-            Sample.WaitRecalc(planner, () => leg.OrdnanceFired["TANK300"].Fired = 2);
+            Program.WaitRecalc(planner, () => leg.OrdnanceFired["TANK300"].Fired = 2);
 
             Assert.Equal(0, land.Loadout.GetNumExtTanks());
             Assert.Equal(5440, Lb(land.Loadout.GetTotFuel()), 1);
@@ -92,7 +92,7 @@ namespace DCSMP.Tests
             MissionPlanner planner = Sample.NewPlanner();
             var (takeoff, leg, land) = Plan(planner, "Strike", 1000);
 
-            Sample.WaitRecalc(planner, () => leg.DeltaTime = null);
+            Program.WaitRecalc(planner, () => leg.DeltaTime = null);
 
             Assert.Equal("DeltaTime", Assert.Single(leg.Errors).Field);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using DCSMP.Applications.MissionPlanner;
 using DCSMP.DB;
 using MissionExample;
@@ -41,24 +40,6 @@ namespace DCSMP.Tests
                          "AsymLoadLimitTO='1' AsymLoadLimitFTO='1' AsymLoadLimitLD='1'>" + body + "</Aircraft></Aircrafts>";
             AircraftDB.LoadFromStream(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
             return AircraftDB.GetAircraft(id);
-        }
-
-        /// <summary>
-        /// Runs the edit and waits for the recalculation it schedules.
-        /// </summary>
-        public static void WaitRecalc(MissionPlanner planner, Action edit)
-        {
-            using (var done = new ManualResetEventSlim())
-            {
-                MissionPlanner.RecalcFinisedHandler handler = (s, e) => done.Set();
-                planner.RecalcFinised += handler;
-                edit();
-                if (!done.Wait(TimeSpan.FromSeconds(10)))
-                {
-                    throw new TimeoutException("no recalculation");
-                }
-                planner.RecalcFinised -= handler;
-            }
         }
     }
 }

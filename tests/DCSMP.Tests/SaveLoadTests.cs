@@ -18,7 +18,7 @@ namespace DCSMP.Tests
             takeoff.Loadout.CopyOrdnanceDataFrom(Sample.Aircraft.DefaultLoadouts.First(l => l.Name == "Strike"));
             takeoff.Meteo.WindLayers = "270/15@2000";
             ExampleLeg leg = new ExampleLeg();
-            Sample.WaitRecalc(planner, () =>
+            Program.WaitRecalc(planner, () =>
             {
                 planner.State.MissionData.Add(takeoff);
                 planner.State.MissionData.Add(leg);
@@ -26,10 +26,10 @@ namespace DCSMP.Tests
                 leg.DeltaTime = new TimeInterval(20, TimeUnit.min);
                 leg.PowerSetting = PowerSetting.AB;
             });
-            Sample.WaitRecalc(planner, () => leg.OrdnanceFired["MK82"].Fired = 2);
+            Program.WaitRecalc(planner, () => leg.OrdnanceFired["MK82"].Fired = 2);
 
             MissionPlanner loaded = Sample.NewPlanner();
-            Sample.WaitRecalc(loaded, () => loaded.Deserialize(planner.Serialize()));
+            Program.WaitRecalc(loaded, () => loaded.Deserialize(planner.Serialize()));
 
             MissionData md = loaded.State.MissionData;
             Assert.Equal(new[] { typeof(ExampleTakeoff), typeof(ExampleLeg), typeof(ExampleLand) }, md.Select(p => p.GetType()));
