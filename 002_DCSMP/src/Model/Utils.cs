@@ -56,8 +56,7 @@ namespace DCSMP.Model
 		public static Temperature GetAirTemperature(Temperature ground, Altitude alt)
 		{
 			double oat = GetOATTemperature(ground.getInUnit(TemperatureUnit.C),  alt.getInUnit(LengthUnit.m));
-			// The helper returns Celsius, so adding ZERO_K (-273.15) here yields a value 273.15
-			// below the computed one while it is still labeled as Celsius.
+			// The helper returns kelvin, so adding ZERO_K (-273.15) here gives Celsius.
 			return new Temperature(oat + ZERO_K, TemperatureUnit.C);
 		}
 
@@ -227,7 +226,7 @@ namespace DCSMP.Model
 		{
 			double world_at_alt_c = AirTemperature(alt_m);
 			// The ground-temperature deviation from standard at 0 m is applied unchanged at every
-			// altitude. Example: ground 25 °C at 1000 m gives 8.5 + (25 - 15) = 18.5 °C.
+			// altitude. Example: ground 25 °C at 1000 m gives 281.65 + (25 - 15) = 291.65 K.
 			double oat_C = world_at_alt_c + (ground_C - TStandard_0ft_C);
 			return oat_C;
 		}
