@@ -28,32 +28,11 @@ namespace DCSMP.Tests
 
         private static double Lb(Weight w) => w.getInUnit(WeightUnit.lb);
 
-        /// <summary>
-        /// Takeoff with the named profile, a leg, and a landing, recalculated once.
-        /// </summary>
-        private static (ExampleTakeoff, ExampleLeg, ExampleLand) Plan(MissionPlanner planner, string profile, double fuelUsed)
-        {
-            ExampleTakeoff takeoff = new ExampleTakeoff();
-            takeoff.Loadout = new Loadout(Sample.Aircraft);
-            takeoff.Loadout.CopyOrdnanceDataFrom(Sample.Aircraft.DefaultLoadouts.First(l => l.Name == profile));
-            ExampleLeg leg = new ExampleLeg();
-            ExampleLand land = new ExampleLand();
-            Program.WaitRecalc(planner, () =>
-            {
-                planner.State.MissionData.Add(takeoff);
-                planner.State.MissionData.Add(leg);
-                planner.State.MissionData.Add(land);
-                leg.DeltaTime = new TimeInterval(20, TimeUnit.min);
-                leg.FuelUsed = new Weight(fuelUsed, WeightUnit.lb);
-            });
-            return (takeoff, leg, land);
-        }
-
         [Fact]
         public void LandingCarriesWhatTheLegLeft()
         {
             MissionPlanner planner = Sample.NewPlanner();
-            var (takeoff, leg, land) = Plan(planner, "Strike", 1500);
+            var (takeoff, leg, land) = Sample.Plan(planner, "Strike", 1500);
 
             Program.WaitRecalc(planner, () => leg.OrdnanceFired["MK82"].Fired = 2);
 
@@ -71,7 +50,7 @@ namespace DCSMP.Tests
         public void JettisonedFullTanksLoseTheirFuel()
         {
             MissionPlanner planner = Sample.NewPlanner();
-            var (takeoff, leg, land) = Plan(planner, "Ferry", 1000);
+            var (takeoff, leg, land) = Sample.Plan(planner, "Ferry", 1000);
             Program.WaitRecalc(planner, () =>
             {
                 takeoff.Loadout.Stations["L"].Fuel = new Weight(2040, WeightUnit.lb);
@@ -90,7 +69,7 @@ namespace DCSMP.Tests
         public void ManualLegNeedsDeltaTime()
         {
             MissionPlanner planner = Sample.NewPlanner();
-            var (takeoff, leg, land) = Plan(planner, "Strike", 1000);
+            var (takeoff, leg, land) = Sample.Plan(planner, "Strike", 1000);
 
             Program.WaitRecalc(planner, () => leg.DeltaTime = null);
 
@@ -101,7 +80,7 @@ namespace DCSMP.Tests
         public void ExceptionInAircraftRecalcStopsThePass()
         {
             MissionPlanner planner = new ThrowingPlanner(Sample.Aircraft.Id);
-            var (takeoff, leg, land) = Plan(planner, "Strike", 1000);
+            var (takeoff, leg, land) = Sample.Plan(planner, "Strike", 1000);
 
             MissionPhaseData.Error error = Assert.Single(leg.Errors);
             Assert.Equal(MissionPhaseData.Error.ErrorType.BAD_VALUES, error.Type);

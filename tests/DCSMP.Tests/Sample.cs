@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using DCSMP.Applications.MissionPlanner;
 using DCSMP.DB;
+using DCSMP.DB.Units;
+using DCSMP.Model;
 using MissionExample;
 using Xunit;
 
@@ -28,6 +31,27 @@ namespace DCSMP.Tests
         public static MissionPlanner NewPlanner()
         {
             return MissionPlanner.GetPlannerInstance(Aircraft.Id);
+        }
+
+        /// <summary>
+        /// Takeoff with the named profile, a leg, and a landing, recalculated once.
+        /// </summary>
+        public static (ExampleTakeoff, ExampleLeg, ExampleLand) Plan(MissionPlanner planner, string profile, double fuelUsed)
+        {
+            ExampleTakeoff takeoff = new ExampleTakeoff();
+            takeoff.Loadout = new Loadout(Sample.Aircraft);
+            takeoff.Loadout.CopyOrdnanceDataFrom(Sample.Aircraft.DefaultLoadouts.First(l => l.Name == profile));
+            ExampleLeg leg = new ExampleLeg();
+            ExampleLand land = new ExampleLand();
+            Program.WaitRecalc(planner, () =>
+            {
+                planner.State.MissionData.Add(takeoff);
+                planner.State.MissionData.Add(leg);
+                planner.State.MissionData.Add(land);
+                leg.DeltaTime = new TimeInterval(20, TimeUnit.min);
+                leg.FuelUsed = new Weight(fuelUsed, WeightUnit.lb);
+            });
+            return (takeoff, leg, land);
         }
 
         /// <summary>

@@ -13,20 +13,13 @@ namespace DCSMP.Tests
         public void MissionComesBackFromJson()
         {
             MissionPlanner planner = Sample.NewPlanner();
-            ExampleTakeoff takeoff = new ExampleTakeoff();
-            takeoff.Loadout = new Loadout(Sample.Aircraft);
-            takeoff.Loadout.CopyOrdnanceDataFrom(Sample.Aircraft.DefaultLoadouts.First(l => l.Name == "Strike"));
-            takeoff.Meteo.WindLayers = "270/15@2000";
-            ExampleLeg leg = new ExampleLeg();
+            var (takeoff, leg, land) = Sample.Plan(planner, "Strike", 1000);
             Program.WaitRecalc(planner, () =>
             {
-                planner.State.MissionData.Add(takeoff);
-                planner.State.MissionData.Add(leg);
-                planner.State.MissionData.Add(new ExampleLand());
-                leg.DeltaTime = new TimeInterval(20, TimeUnit.min);
+                takeoff.Meteo.WindLayers = "270/15@2000";
                 leg.PowerSetting = PowerSetting.AB;
+                leg.OrdnanceFired["MK82"].Fired = 2;
             });
-            Program.WaitRecalc(planner, () => leg.OrdnanceFired["MK82"].Fired = 2);
 
             MissionPlanner loaded = Sample.NewPlanner();
             Program.WaitRecalc(loaded, () => loaded.Deserialize(planner.Serialize()));
