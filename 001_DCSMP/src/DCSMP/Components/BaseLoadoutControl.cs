@@ -239,20 +239,17 @@ namespace DCSMP.Components
 
             if (DefaultLoadsCBControl.SelectedIndex < 0) return;
 
-            if (_LoadoutDirty)
+            if (_LoadoutDirty && (MessageBox.Show("Loadout has been modified, do you really want to overwite it with user defined one?", "Loadout", MessageBoxButton.YesNo, MessageBoxImage.Exclamation)) != MessageBoxResult.Yes)
             {
-                if ((MessageBox.Show("Loadout has been modified, do you really want to overwite it with user defined one?", "Loadout", MessageBoxButton.YesNo, MessageBoxImage.Exclamation)) == MessageBoxResult.Yes)
-                {
-                    // The flag stops Box_StationChanged from clearing this selection and marking
-                    // the loadout dirty during the copy.
-                    _LoadoutLoading = true;
-                    ((MissionPhaseData)MP.State.TakeoffData).Loadout.CopyOrdnanceDataFrom((Loadout)DefaultLoadsCBControl.SelectedItem);
-                    _LoadoutLoading = false;
-                    return;
-                }
-                else
-                    DefaultLoadsCBControl.SelectedIndex = -1;
+                DefaultLoadsCBControl.SelectedIndex = -1;
+                return;
             }
+
+            // The flag stops Box_StationChanged from clearing this selection and marking
+            // the loadout dirty during the copy.
+            _LoadoutLoading = true;
+            ((MissionPhaseData)MP.State.TakeoffData).Loadout.CopyOrdnanceDataFrom((Loadout)DefaultLoadsCBControl.SelectedItem);
+            _LoadoutLoading = false;
         }
 
         private void UpdateButtonsDefLoadout()
