@@ -77,6 +77,7 @@ namespace DCSMP.Components
                 RegistryKey DCSKey = Registry.CurrentUser.OpenSubKey(@"Software\Eagle Dynamics\DCS World");
                 if (DCSKey == null) DCSKey = Registry.CurrentUser.OpenSubKey(@"Software\Eagle Dynamics\DCS World OpenBeta");
                 if (DCSKey != null)
+                using (DCSKey)
                 {
                   // The image's bottom half is kept. For a 200 px high image the crop starts at y
                   // = 100 with height 100.

@@ -155,8 +155,11 @@ namespace DCSMP.Components.UnitControls
                 this.PART_UpDown.MinValue = OldMin;
                 this.PART_UpDown.MaxValue = OldMax;
             }
-            // Shows the unchanged Value converted into the new unit.
+            // Shows the unchanged Value converted into the new unit. An equal number raises no
+            // up-down change, so the flag is cleared here too, or the next user edit would be lost.
             this.PART_UpDown.Value = this.Value.getInUnit(u);
+            this.SkipNextValueUpdate = false;
+            ValueMtx.ReleaseMutex();
             this.OnUnitChanged();
         }
         /// <summary>
@@ -223,8 +226,9 @@ namespace DCSMP.Components.UnitControls
         {
             ValueMtx.WaitOne();
             // User edits are written into Value; an update caused by a unit switch is skipped
-            // once.
-            if (!SkipNextValueUpdate)
+            // once, and raises no ValueChanged.
+            bool skipped = SkipNextValueUpdate;
+            if (!skipped)
             {
                 this.NumericValue = this.PART_UpDown.Value;
             }
@@ -233,7 +237,7 @@ namespace DCSMP.Components.UnitControls
             this.PART_UpDown.Foreground = BlackBrush;
             this.SkipNextValueUpdate = false;
             ValueMtx.ReleaseMutex();
-            if (!SkipNextValueUpdate)
+            if (!skipped)
             {
                 OnValueChanged();
             }
