@@ -32,6 +32,16 @@ namespace DCSMP.Tests
         }
 
         [Fact]
+        public void SupersonicCasGivesMachFromThePitotFormula()
+        {
+            Altitude alt = new Altitude(30000, LengthUnit.ft);
+            Temperature oat = Utils.GetAirTemperature(Temperature.STANDARD, alt);
+            Speed tas = Utils.GetTAS(new Speed(500, SpeedUnit.kts), alt, Pressure.STANDARD, oat);
+
+            Assert.InRange(Utils.GetMachFromTAS(tas, oat), 1.23, 1.26);
+        }
+
+        [Fact]
         public void GroundAndSeaLevelTemperature()
         {
             Assert.Equal(15, Utils.GetGroundTemperature(15, 0), 6);

@@ -33,5 +33,19 @@ namespace DCSMP.Tests
             Assert.False(leg.OrdnanceFired.ContainsKey("GUNPOD"));
             Assert.Equal("1*Mk-82 bomb", leg.OrdnanceFired.ToString());
         }
+
+        [Fact]
+        public void ItemsBuiltFromALoadoutTellOfFiredChanges()
+        {
+            Loadout l = new Loadout(Sample.Aircraft);
+            l.CopyOrdnanceDataFrom(Sample.Aircraft.DefaultLoadouts.First(d => d.Name == "Strike"));
+            FiredItems items = new FiredItems(l);
+            int changes = 0;
+            items.ValuesChanged += (s, e) => changes++;
+
+            items["MK82"].Fired = 1;
+
+            Assert.Equal(1, changes);
+        }
     }
 }

@@ -33,17 +33,17 @@ namespace DCSMP.Tests
         }
 
         [Fact]
-        public void PercentLoadedTruncatesOnWrite()
+        public void PercentLoadedRoundsOnWrite()
         {
             Loadout l = new Loadout(Sample.Aircraft);
             StationLoadout station = l.Stations["L"];
             station.OrdnanceId = "MK82";
             station.UnitsLoaded = 0;
 
-            station.PercentLoaded = 75;
+            station.PercentLoaded = 80;
 
-            Assert.Equal(1, station.UnitsLoaded);
-            Assert.Equal(50, station.PercentLoaded);
+            Assert.Equal(2, station.UnitsLoaded);
+            Assert.Equal(100, station.PercentLoaded);
         }
     }
 }

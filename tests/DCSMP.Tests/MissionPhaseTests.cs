@@ -48,6 +48,21 @@ namespace DCSMP.Tests
         }
 
         [Fact]
+        public void AltitudeAndWeatherEditsRecalculateSpeeds()
+        {
+            ExampleLeg leg = NewLeg();
+            leg.DestSpeed = new Speed(450, SpeedUnit.kts);
+
+            leg.DestAltitude = new Altitude(20000, LengthUnit.ft);
+            Assert.Equal(string.Format("M{0:0.00}", Utils.GetMachFromTAS(leg.DestTAS, leg.OAT)), leg.PhaseSpeed);
+
+            leg.Meteo.GroundTemp = new Temperature(35, TemperatureUnit.C);
+            Speed tas = Utils.GetTAS(leg.DestSpeed, leg.DestAltitude, leg.Meteo.QNH, leg.OAT);
+            Assert.Equal(tas.getInUnit(SpeedUnit.kts), leg.DestTAS.getInUnit(SpeedUnit.kts), 6);
+            Assert.Equal(string.Format("M{0:0.00}", Utils.GetMachFromTAS(leg.DestTAS, leg.OAT)), leg.PhaseSpeed);
+        }
+
+        [Fact]
         public void PhaseChangeResetsPowerSetting()
         {
             ExampleLeg leg = NewLeg();

@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using DCSMP.Applications.MissionPlanner;
 using DCSMP.DB.Units;
 using DCSMP.Model;
@@ -23,6 +25,36 @@ namespace DCSMP.Tests
                     throw new InvalidOperationException("no tables");
                 }
                 return base.AircraftRecalc(idx);
+            }
+        }
+
+        /// <summary>
+        /// Once SlowLanding is set, holds the pass in the landing phase until another pass runs
+        /// beside it, or for 1.5 s, and counts the passes that run at the same time.
+        /// </summary>
+        private class SlowPlanner : ExamplePlanner
+        {
+            public bool SlowLanding;
+            public ManualResetEventSlim InLanding = new ManualResetEventSlim();
+            public int MaxRunning;
+            private int running;
+
+            public SlowPlanner(string acid) : base(acid)
+            {
+            }
+
+            protected override bool AircraftRecalc(int idx)
+            {
+                MaxRunning = Math.Max(MaxRunning, Interlocked.Increment(ref running));
+                if (SlowLanding && idx == 2)
+                {
+                    SlowLanding = false;
+                    InLanding.Set();
+                    SpinWait.SpinUntil(() => Volatile.Read(ref running) > 1, 1500);
+                }
+                bool ok = base.AircraftRecalc(idx);
+                Interlocked.Decrement(ref running);
+                return ok;
             }
         }
 
@@ -86,6 +118,37 @@ namespace DCSMP.Tests
             Assert.Equal(MissionPhaseData.Error.ErrorType.BAD_VALUES, error.Type);
             Assert.Contains("no tables", error.Message);
             Assert.Equal(0, Lb(land.Weights.GW));
+        }
+
+        [Fact]
+        public void EditDuringAPassWaitsForIt()
+        {
+            SlowPlanner planner = new SlowPlanner(Sample.Aircraft.Id);
+            var (takeoff, leg, land) = Sample.Plan(planner, "Strike", 1000);
+            using (CountdownEvent passes = new CountdownEvent(2))
+            {
+                planner.RecalcFinised += (s, e) => passes.Signal();
+                planner.SlowLanding = true;
+
+                land.Comments = "late";
+                Assert.True(planner.InLanding.Wait(TimeSpan.FromSeconds(10)));
+                leg.Comments = "earlier";
+
+                Assert.True(passes.Wait(TimeSpan.FromSeconds(10)));
+            }
+            Assert.Equal(1, planner.MaxRunning);
+        }
+
+        [Fact]
+        public void StateFlagsTellBindings()
+        {
+            INotifyPropertyChanged state = Assert.IsAssignableFrom<INotifyPropertyChanged>(Sample.NewPlanner().State);
+            string changed = null;
+            state.PropertyChanged += (s, e) => changed = e.PropertyName;
+
+            ((MPState)state).LandSameMeteo = true;
+
+            Assert.Equal("LandSameMeteo", changed);
         }
 
         [Fact]

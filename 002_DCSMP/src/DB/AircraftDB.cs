@@ -92,7 +92,7 @@ namespace DCSMP.DB
                     int separator = entry.IndexOf('=');
                     if (separator > 0)
                     {
-                        string key = entry.Substring(0, separator - 1);
+                        string key = entry.Substring(0, separator);
                         string value = entry.Substring(separator + 1);
                         drags.Add(key, double.Parse(value, CultureInfo.InvariantCulture));
                     }
@@ -519,7 +519,7 @@ namespace DCSMP.DB
                 }
                 catch (Exception oh)
                 {
-                    Console.Error.WriteLine("=================  Unable to parse user loadouts",oh);
+                    Console.Error.WriteLine("=================  Unable to parse user loadouts {0}",oh);
                 }
             }
 

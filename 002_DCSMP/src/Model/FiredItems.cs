@@ -155,13 +155,13 @@ namespace DCSMP.Model
         }
 
         /// <summary>
-        /// Merges before attaching the collection handler, so the first entries get no
-        /// PropertyChanged hook and their changes do not raise ValuesChanged.
+        /// Attaches the collection handler before merging, so the first entries get their
+        /// PropertyChanged hook and their changes raise ValuesChanged.
         /// </summary>
         public FiredItems(Loadout l)
         {
-            this.Merge(l);
             this.CollectionChanged += new NotifyCollectionChangedEventHandler(FiredItems_CollectionChanged);
+            this.Merge(l);
         }
 
         void f_OrdnanceFiredChanged(object sender, EventArgs e)

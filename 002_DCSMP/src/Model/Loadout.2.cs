@@ -23,8 +23,8 @@ namespace DCSMP.Model
             get { return _Stations; }
             private set
             {
-                // The old dictionary is cleared before it is unhooked, so its Reset still reaches
-                // Stations_CollectionChanged and detaches the handlers of the stations it held.
+                // The old dictionary is cleared before it is unhooked, so its Remove notices still
+                // reach Stations_CollectionChanged and detach the handlers of the stations it held.
                 if (_Stations != null)
                 {
                     _Stations.Clear();
@@ -356,8 +356,8 @@ namespace DCSMP.Model
 
         public void Dispose()
         {
-            // Clearing raises Reset, which detaches the per-item handlers; LoadoutChanged
-            // subscribers are left attached.
+            // Clearing raises a Remove for each entry, which detaches the per-item handlers;
+            // LoadoutChanged subscribers are left attached.
             _Stations.Clear();
             _FuelTanks.Clear();
         }

@@ -115,11 +115,11 @@ namespace DCSMP.Model
             set
             {
                 // Skips the write when the rounded percent already gives the current units, so a
-                // rounded read fed back does not change it. The write itself uses integer division
-                // and truncates: 50% of 3 units gives 1.
+                // rounded read fed back does not change it. The write rounds the same way: 99% of
+                // 4 units gives 4.
                 if ((int)Math.Round((double)value * (double)Ordnance.Units / 100.0) != UnitsLoaded)
                 {
-                    UnitsLoaded = value * Ordnance.Units / 100;
+                    UnitsLoaded = (int)Math.Round((double)value * (double)Ordnance.Units / 100.0);
                 }
             }
         }

@@ -10,7 +10,7 @@ namespace DCSMP.Model
     /// Top-level saved state: the aircraft, the mission phases and the weather and runway options.
     /// Only the aircraft id and MissionData go to JSON; the aircraft is looked up again on load.
     /// </summary>
-    public class MPState
+    public class MPState : INotifyPropertyChanged
     {
         #region Data
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;

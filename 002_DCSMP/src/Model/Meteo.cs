@@ -85,17 +85,16 @@ namespace DCSMP.Model
                     {
                         WindLayer l = new WindLayer(s);
 
-                        // When the first layer given is above ground, a calm surface layer is
-                        // inserted so lookups below it have a layer to use.
-                        if (list.Count == 0 && l.Altitude > Altitude.ZERO)
-                            list.Add(ZERO);
-
-                        list.Add(new WindLayer(s));
+                        list.Add(l);
                     }
                 }
                 // Layers are sorted by altitude because GetWindLayer scans them in ascending
                 // order.
                 list.Sort(delegate (WindLayer c1, WindLayer c2) { return c1.Altitude.getInDefaultUnit().CompareTo(c2.Altitude.getInDefaultUnit()); });
+                // When the lowest layer given is above ground, a calm surface layer is inserted so
+                // lookups below it have a layer to use.
+                if (list.Count > 0 && list[0].Altitude > Altitude.ZERO)
+                    list.Insert(0, ZERO);
                 return list.ToArray();
             }
             catch (Exception)

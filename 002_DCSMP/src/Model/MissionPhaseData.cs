@@ -313,9 +313,11 @@ namespace DCSMP.Model
                     OnPropertyChanged(PropertyNames.DestAltitude);
                     OnPropertyChanged(PropertyNames.HeadWind);
                     OnPropertyChanged(PropertyNames.CrossWind);
-                    // Changing the altitude changes the air temperature and the wind, so TAS is
-                    // derived again from the CAS and HeadWind and CrossWind are announced again.
+                    // Changing the altitude changes the air temperature and the wind, so TAS and
+                    // the phase speed are derived again from the CAS and HeadWind and CrossWind are
+                    // announced again.
                     CalcTASFromCAS();
+                    CalcPhaseSpeed();
                 }
             }
         }
@@ -806,7 +808,14 @@ namespace DCSMP.Model
         {
             OnPropertyChanged(PropertyNames.Meteo);
             // A weather change alters the temperature and wind, so the derived speed and wind
-            // displays are told to refresh, although no speed is recomputed here.
+            // displays are told to refresh. Wind does not enter TAS, and WindLayers is announced
+            // on every assignment, so only a QNH or ground temperature change derives TAS and the
+            // phase speed again from the CAS.
+            if (e.PropertyName != "WindLayers")
+            {
+                CalcTASFromCAS();
+                CalcPhaseSpeed();
+            }
             OnPropertyChanged(PropertyNames.PhaseSpeed);
             OnPropertyChanged(PropertyNames.HeadWind);
             OnPropertyChanged(PropertyNames.CrossWind);

@@ -191,7 +191,7 @@ namespace DCSMP.Model
 				double epsilon = m_next;
 				while (Math.Abs(epsilon) > 0.01)
 				{
-					double m_corr = 0.881285 * Math.Sqrt(Math.Pow((pcr / pi_prev + 1) * (1 - 1 / (7 * m_next * m_next)), 2.5));
+					double m_corr = 0.881285 * Math.Sqrt((pcr / pi_prev + 1) * Math.Pow(1 - 1 / (7 * m_next * m_next), 2.5));
 					epsilon = m_corr - m_next;
 					m_next = m_corr;
 				}

@@ -6,7 +6,8 @@ namespace DCSMP.Utility
 {
     /// <summary>
     /// A dictionary that tells of its changes: Add and Remove carry the pair, setting an existing
-    /// key carries the new pair and the old one (Replace), and Clear raises Reset.
+    /// key carries the new pair and the old one (Replace), and Clear raises a Remove for each pair,
+    /// so listeners learn which entries left.
     /// </summary>
     public class ObservableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, INotifyCollectionChanged
     {
@@ -73,8 +74,10 @@ namespace DCSMP.Utility
 
         public void Clear()
         {
-            dictionary.Clear();
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            foreach (TKey key in new List<TKey>(dictionary.Keys))
+            {
+                Remove(key);
+            }
         }
 
         public bool ContainsKey(TKey key)

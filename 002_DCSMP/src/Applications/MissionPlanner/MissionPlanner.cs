@@ -22,6 +22,7 @@ namespace DCSMP.Applications.MissionPlanner
 		public static Weight FuelEpsilon = new Weight(2, WeightUnit.lb);
 		public static Speed SpeedEpsilon = new Speed(1, SpeedUnit.kts);
 		Object MixRecalcLock = new Object();
+		Object RecalcPassLock = new Object();
 		int MixRecalcId = int.MaxValue;
 		string MixRecalcReason = "";
 		int processingPhase = -1;
@@ -231,11 +232,16 @@ namespace DCSMP.Applications.MissionPlanner
 				MixRecalcId = int.MaxValue;
 			}
 			Console.WriteLine(String.Format("Recalc {0} due to \"{1}\"", id, MixRecalcReason));
-			// int.MaxValue marks that nothing is pending.
-			if (id >= 0 && id != Int32.MaxValue)
-				RecalcMixData(id);
-			// Cleared even when the pass stopped early, so new requests are accepted again.
-			processingPhase = -1;
+			// A pass asked for while another runs waits for it, so two passes never work on the
+			// mission at once.
+			lock (RecalcPassLock)
+			{
+				// int.MaxValue marks that nothing is pending.
+				if (id >= 0 && id != Int32.MaxValue)
+					RecalcMixData(id);
+				// Cleared even when the pass stopped early, so new requests are accepted again.
+				processingPhase = -1;
+			}
 			OnRecalcFinished();
 		}
 
@@ -473,7 +479,10 @@ namespace DCSMP.Applications.MissionPlanner
 				if (cur.Loadout.GetMaxExtFuel() < qtyleft)
 				{
 					var d = (qtyleft - cur.Loadout.GetMaxExtFuel()).getInUnit(WeightUnit.lb);
-					prev.Notes.Add(String.Format("{0} lbs in external fuel lost", (int)d));
+					// prev is not cleared by a pass that starts at cur, so the same note is added once.
+					string lost = String.Format("{0} lbs in external fuel lost", (int)d);
+					if (!prev.Notes.Contains(lost))
+						prev.Notes.Add(lost);
 					qtyleft = cur.Loadout.GetMaxExtFuel();
 				}
 				SetExtFuel(cur.Loadout, qtyleft);

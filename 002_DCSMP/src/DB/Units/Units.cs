@@ -215,7 +215,7 @@ namespace DCSMP.DB.Units
         /// </summary>
         public override bool Equals(object obj)
         {
-            return obj is Data ? Value.Equals(((Data<Unit>) obj).Value) : Value.Equals(obj);
+            return obj is Data<Unit> ? Value.Equals(((Data<Unit>) obj).Value) : Value.Equals(obj);
         }
     }
 
