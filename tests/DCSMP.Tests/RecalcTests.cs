@@ -125,17 +125,15 @@ namespace DCSMP.Tests
         {
             SlowPlanner planner = new SlowPlanner(Sample.Aircraft.Id);
             var (takeoff, leg, land) = Sample.Plan(planner, "Strike", 1000);
-            using (CountdownEvent passes = new CountdownEvent(2))
-            {
-                planner.RecalcFinised += (s, e) => passes.Signal();
-                planner.SlowLanding = true;
+            int passes = 0;
+            planner.RecalcFinised += (s, e) => Interlocked.Increment(ref passes);
+            planner.SlowLanding = true;
 
-                land.Comments = "late";
-                Assert.True(planner.InLanding.Wait(TimeSpan.FromSeconds(10)));
-                leg.Comments = "earlier";
+            land.Comments = "late";
+            Assert.True(planner.InLanding.Wait(TimeSpan.FromSeconds(10)));
+            leg.Comments = "earlier";
 
-                Assert.True(passes.Wait(TimeSpan.FromSeconds(10)));
-            }
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref passes) == 2, 10000));
             Assert.Equal(1, planner.MaxRunning);
         }
 
