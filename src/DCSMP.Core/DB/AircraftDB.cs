@@ -66,15 +66,15 @@ namespace DCSMP.DB
             // below reaches it; without that loop nothing would load.
             IEnumerable<Aircraft> db = XDocument.Load(stream).Descendants("Aircraft").Select(ac => new Aircraft(ac));
             // Receives the Id of every aircraft loaded, in document order.
-            List<string> removedMenuEntries = new List<string>();
+            List<string> loadedIds = new List<string>();
             foreach (Aircraft a in db)
             {
-                removedMenuEntries.Add(a.Id);
+                loadedIds.Add(a.Id);
             }
             // Raised only after every aircraft has been built. If one throws, no event fires and
             // the aircraft built before it stay registered.
             OnPropertyChanged(PROP_ALL_AIRCRAFT);
-            return removedMenuEntries;
+            return loadedIds;
         }
 
         private static Dictionary<string, double> ComputeDrag(string str)
@@ -257,9 +257,9 @@ namespace DCSMP.DB
             /// </summary>
             public void SaveDefaultLoadouts()
             {
-                XDocument documentA = new XDocument();
+                XDocument document = new XDocument();
                 XElement loadouts = new XElement("Loadouts");
-                documentA.Add(loadouts);
+                document.Add(loadouts);
                 foreach (var defaultLoadout in DefaultLoadouts)
                 {
                     if (!defaultLoadout.IsReadOnly)
@@ -271,7 +271,7 @@ namespace DCSMP.DB
                 // found on the next load.
                 String lofile = (Id + @".loadout").Replace('\\', '_').Replace('/', '_');
                 String fileName = AppDataPath + Path.DirectorySeparatorChar + lofile;
-                documentA.Save(fileName);
+                document.Save(fileName);
             }
         }
 
@@ -517,9 +517,9 @@ namespace DCSMP.DB
                         }
                     }
                 }
-                catch (Exception oh)
+                catch (Exception e)
                 {
-                    Console.Error.WriteLine("=================  Unable to parse user loadouts {0}",oh);
+                    Console.Error.WriteLine("=================  Unable to parse user loadouts {0}",e);
                 }
             }
 
@@ -543,12 +543,12 @@ namespace DCSMP.DB
                 XElement loadout = new XElement("Loadout");
                 loadout.Add(new XAttribute("Name",Name));
                 node.Add(loadout);
-                foreach (var stationLol in Stations.Values)
+                foreach (var station in Stations.Values)
                 {
                     XElement stationLoadout = new XElement("StationLoadout");
-                    stationLoadout.Add(new XAttribute("StationId",stationLol.StationId));
-                    stationLoadout.Add(new XAttribute("OrdnanceId",stationLol.OrdnanceId));
-                    stationLoadout.Add(new XAttribute("UnitsLoaded", stationLol.UnitsLoaded));
+                    stationLoadout.Add(new XAttribute("StationId",station.StationId));
+                    stationLoadout.Add(new XAttribute("OrdnanceId",station.OrdnanceId));
+                    stationLoadout.Add(new XAttribute("UnitsLoaded", station.UnitsLoaded));
                     loadout.Add(stationLoadout);
                 }
             }
