@@ -227,28 +227,28 @@ namespace DCSMP.Model
         /// </summary>
         private WindLayer GetWindLayer(Altitude alt)
         {
-            WindLayer above = null;
+            WindLayer below = null;
             for (int i = 0; i < _layers.Count(); i++)
             {
                 WindLayer layer = _layers[i];
 
                 if (layer.Altitude >= alt)
                 {
-                    if (above == null)
+                    if (below == null)
                     {
                         return layer;
                     }
 
                     // Half the gap between the bracketing layers: with layers at 0 and 2000 ft,
                     // alt 1200 ft is within 1000 ft of the upper one and gets it.
-                    Altitude between = (layer.Altitude - above.Altitude) / 2;
+                    Altitude between = (layer.Altitude - below.Altitude) / 2;
                     if (Math.Abs((layer.Altitude - alt).getInDefaultUnit()) <= Math.Abs(between.getInDefaultUnit()))
                     {
                         return layer;
                     }
-                    return above;
+                    return below;
                 }
-                above = layer;
+                below = layer;
             }
             return _layers.Last();
         }

@@ -22,12 +22,12 @@ namespace DCSMP.Model
             // or the subscription below throws.
             if( index != 0)
             {
-                MissionPhaseData theprioritem = this[index - 1];
+                MissionPhaseData priorItem = this[index - 1];
                 if (item.Loadout == null)
                 {
                     // A later leg without a loadout starts with a new Loadout built from the
                     // previous leg's one, rather than sharing that same object.
-                    item.Loadout = new Loadout(theprioritem.Loadout);
+                    item.Loadout = new Loadout(priorItem.Loadout);
                 }
             }
             item.PropertyChanged += Item_PropertyChanged;

@@ -399,12 +399,12 @@ namespace DCSMP.Model
                 return;
             }
 
-            Speed nTAS = Utils.GetCAS(_TAS, DestAltitude, Meteo.QNH, OAT);
-            if (nTAS != null && nTAS.Matches(_DestSpeed))
+            Speed nCAS = Utils.GetCAS(_TAS, DestAltitude, Meteo.QNH, OAT);
+            if (nCAS != null && nCAS.Matches(_DestSpeed))
             {
                 return;
             }
-            _DestSpeed = nTAS;
+            _DestSpeed = nCAS;
             OnPropertyChanged(PropertyNames.DestSpeed);
         }
         private void CalcPhaseSpeed()

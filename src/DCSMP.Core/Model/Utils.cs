@@ -177,10 +177,10 @@ namespace DCSMP.Model
 
 		private static double GetMach(double cas_kts, double alt_ft, double qnh_inhg)
 		{
-			double ind_alt_ft = GetPAFromIndicated(alt_ft, qnh_inhg);
+			double palt_ft = GetPAFromIndicated(alt_ft, qnh_inhg);
 			// The pressure at the pressure altitude is taken from the standard-atmosphere power
 			// law in inHg, not from the AirTable layers.
-			double pi_prev = P0_inhg * Math.Pow((1 - (6.8755856 / 1000000) * ind_alt_ft), 5.2558797);
+			double pi_prev = P0_inhg * Math.Pow((1 - (6.8755856 / 1000000) * palt_ft), 5.2558797);
 			double delta_P = cas_kts / CS0_kts;
 			double pcr = P0_inhg * (Math.Pow(1 + 0.2 * delta_P * delta_P, 1.4 / (1.4 - 1)) - 1);
 			double m_next = Math.Sqrt(5 * (Math.Pow(pcr / pi_prev + 1, (1.4 - 1) / 1.4) - 1));
@@ -224,11 +224,11 @@ namespace DCSMP.Model
 		// alt_m: the above sea level (mean) height
 		private static double GetOATTemperature(double ground_C, double alt_m)
 		{
-			double world_at_alt_c = AirTemperature(alt_m);
+			double world_at_alt_K = AirTemperature(alt_m);
 			// The ground-temperature deviation from standard at 0 m is applied unchanged at every
 			// altitude. Example: ground 25 °C at 1000 m gives 281.65 + (25 - 15) = 291.65 K.
-			double oat_C = world_at_alt_c + (ground_C - TStandard_0ft_C);
-			return oat_C;
+			double oat_K = world_at_alt_K + (ground_C - TStandard_0ft_C);
+			return oat_K;
 		}
 
 		// ground_C: the DCS world ground air temperature

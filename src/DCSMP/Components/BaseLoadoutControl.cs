@@ -127,10 +127,10 @@ namespace DCSMP.Components
             Aircraft ac = MP.State.ThisAircraft;
 
             StationControl stationControl = slsc[sl];
-            int stationId = Array.IndexOf(Stations, stationControl);
-            if (stationId < 0) return;
+            int stationIndex = Array.IndexOf(Stations, stationControl);
+            if (stationIndex < 0) return;
 
-            string station_id = StationIds[stationId];
+            string station_id = StationIds[stationIndex];
             Station station = ac.Stations[station_id];
 
             RecalcWDI(stationControl, station_id);
@@ -181,11 +181,11 @@ namespace DCSMP.Components
 
         protected void stMatch_Click(object sender, RoutedEventArgs e)
         {
-            int stationId = Array.IndexOf(MatchingBtns, sender);
-            if (stationId < 0) return;
+            int stationIndex = Array.IndexOf(MatchingBtns, sender);
+            if (stationIndex < 0) return;
 
-            StationControl src = Stations[stationId];
-            StationControl dst = MatchingStations[stationId];
+            StationControl src = Stations[stationIndex];
+            StationControl dst = MatchingStations[stationIndex];
 
             SyncStation(src, dst);
         }
@@ -305,9 +305,9 @@ namespace DCSMP.Components
 
                     // Names are trimmed, then compared exactly and case-sensitively, so "Strike"
                     // and "strike" can coexist.
-                    string nq = dlg.Answer.Trim();
+                    string profileName = dlg.Answer.Trim();
 
-                    if (nq.Length == 0)
+                    if (profileName.Length == 0)
                     {
                         MessageBox.Show("Profile name cannot be empty", "Loadout", MessageBoxButton.OK, MessageBoxImage.Hand);
                         e.Handled = true;
@@ -317,9 +317,9 @@ namespace DCSMP.Components
                     bool exists = false;
                     foreach (DefaultLoadout dloadout in ac.DefaultLoadouts)
                     {
-                        if (dloadout.Name.Equals(nq))
+                        if (dloadout.Name.Equals(profileName))
                         {
-                            MessageBox.Show("Profile '" + nq + "' already exists", "Loadout", MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show("Profile '" + profileName + "' already exists", "Loadout", MessageBoxButton.OK, MessageBoxImage.Hand);
                             e.Handled = true;
                             exists = true;
                         }
@@ -327,7 +327,7 @@ namespace DCSMP.Components
 
                     if (exists) continue;
 
-                    DefaultLoadout nl = new DefaultLoadout(((MissionPhaseData) MP.State.TakeoffData).Loadout, nq);
+                    DefaultLoadout nl = new DefaultLoadout(((MissionPhaseData) MP.State.TakeoffData).Loadout, profileName);
                     ac.DefaultLoadouts.Add(nl);
                     // The new profile equals the current loadout. Clearing the flag first means
                     // the selection change below does not prompt.
