@@ -271,7 +271,7 @@ namespace DCSMP.Model
             {
                 // A null value always counts as a change and raises the event; a non-null one
                 // raises it only when Matches fails.
-                if (((Distance)value) == null || !value.Matches(_Distance))
+                if (value == null || !value.Matches(_Distance))
                 {
                     _Distance = value;
                     OnPropertyChanged(PropertyNames.TravelDistance);
@@ -289,7 +289,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if (((TimeInterval)value) == null || !value.Matches(_DeltaTime))
+                if (value == null || !value.Matches(_DeltaTime))
                 {
                     _DeltaTime = value;
                     OnPropertyChanged(PropertyNames.DeltaTime);
@@ -307,7 +307,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if (((Altitude)value) == null || !value.Matches(_DestAltitude))
+                if (value == null || !value.Matches(_DestAltitude))
                 {
                     _DestAltitude = value;
                     OnPropertyChanged(PropertyNames.DestAltitude);
@@ -332,7 +332,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if( ((Speed)value) == null || !value.Matches(_DestSpeed))
+                if( value == null || !value.Matches(_DestSpeed))
                 {
                     _DestSpeed = value;
                     OnPropertyChanged(PropertyNames.DestSpeed);
@@ -355,7 +355,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if (((Speed)value) == null || !value.Matches(_TAS))
+                if (value == null || !value.Matches(_TAS))
                 {
                     _TAS = value;
                     OnPropertyChanged(PropertyNames.DestTAS);
@@ -506,7 +506,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if (((Weight)value) == null || !value.Matches(_FuelUsed))
+                if (value == null || !value.Matches(_FuelUsed))
                 {
                     _FuelUsed = value;
                     OnPropertyChanged(PropertyNames.FuelUsed);
@@ -550,7 +550,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if (((Weight)value) == null || !value.Matches(_TotalFuelRequired))
+                if (value == null || !value.Matches(_TotalFuelRequired))
                 {
                     _TotalFuelRequired = value;
                     OnPropertyChanged(PropertyNames.TotalFuelRequired);
@@ -568,7 +568,7 @@ namespace DCSMP.Model
             }
             set
             {
-                if (((Weight)value) == null || !value.Matches(_AARFuel))
+                if (value == null || !value.Matches(_AARFuel))
                 {
                     _AARFuel = value;
                     OnPropertyChanged(PropertyNames.AARFuel);

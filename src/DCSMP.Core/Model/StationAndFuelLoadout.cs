@@ -110,16 +110,16 @@ namespace DCSMP.Model
                 if (Ordnance.Units == 0)
                     return 0;
                 else
-                    return (int)Math.Round((double)UnitsLoaded * 100.0 / (double)Ordnance.Units);
+                    return (int)Math.Round(UnitsLoaded * 100.0 / Ordnance.Units);
             }
             set
             {
                 // Skips the write when the rounded percent already gives the current units, so a
                 // rounded read fed back does not change it. The write rounds the same way: 99% of
                 // 4 units gives 4.
-                if ((int)Math.Round((double)value * (double)Ordnance.Units / 100.0) != UnitsLoaded)
+                if ((int)Math.Round((double)value * Ordnance.Units / 100.0) != UnitsLoaded)
                 {
-                    UnitsLoaded = (int)Math.Round((double)value * (double)Ordnance.Units / 100.0);
+                    UnitsLoaded = (int)Math.Round((double)value * Ordnance.Units / 100.0);
                 }
             }
         }

@@ -108,7 +108,7 @@ namespace DCSMP.Components
             List<Ordnance> ostores = (from store in ac.Stores.Values
                 where store.Stations.Contains(station_id) && store.Visible
                 select store).ToList();
-            StationLoadout sl = ((MissionPhaseData)MP.State.TakeoffData).Loadout.Stations[station_id];
+            StationLoadout sl = MP.State.TakeoffData.Loadout.Stations[station_id];
             box.ItemsSource = ostores;
             box.StationLoadout = sl;
             box.WeightUnit = ac.DefaultWeightUnit;
@@ -228,7 +228,7 @@ namespace DCSMP.Components
                 FuelUpDownComponent.ValueChanged += FuelUpDown_ValueChanged;
                 FuelSliderComponent.ValueChanged += FuelSlider_ValueChanged;
                 UpdateData();
-                UpdateFromLoadout(((MissionPhaseData)MP.State.TakeoffData).Loadout);
+                UpdateFromLoadout(MP.State.TakeoffData.Loadout);
             }
         }
 
@@ -249,7 +249,7 @@ namespace DCSMP.Components
             // The flag stops Box_StationChanged from clearing this selection and marking
             // the loadout dirty during the copy.
             _LoadoutLoading = true;
-            ((MissionPhaseData)MP.State.TakeoffData).Loadout.CopyOrdnanceDataFrom((Loadout)DefaultLoadsCBControl.SelectedItem);
+            MP.State.TakeoffData.Loadout.CopyOrdnanceDataFrom((Loadout)DefaultLoadsCBControl.SelectedItem);
             _LoadoutLoading = false;
         }
 
@@ -269,7 +269,7 @@ namespace DCSMP.Components
             if ((MessageBox.Show("Do you really want to overwite the user defined loadout with current loadout?", "Loadout", MessageBoxButton.YesNo, MessageBoxImage.Exclamation)) != MessageBoxResult.Yes) return;
 
             Aircraft ac = MP.State.ThisAircraft;
-            ((Loadout)DefaultLoadsCBControl.SelectedItem).CopyOrdnanceDataFrom(((MissionPhaseData) MP.State.TakeoffData).Loadout);
+            ((Loadout)DefaultLoadsCBControl.SelectedItem).CopyOrdnanceDataFrom(MP.State.TakeoffData.Loadout);
             ac.SaveDefaultLoadouts();
         }
 
@@ -327,7 +327,7 @@ namespace DCSMP.Components
 
                     if (exists) continue;
 
-                    DefaultLoadout nl = new DefaultLoadout(((MissionPhaseData) MP.State.TakeoffData).Loadout, profileName);
+                    DefaultLoadout nl = new DefaultLoadout(MP.State.TakeoffData.Loadout, profileName);
                     ac.DefaultLoadouts.Add(nl);
                     // The new profile equals the current loadout. Clearing the flag first means
                     // the selection change below does not prompt.

@@ -144,7 +144,7 @@ namespace DCSMP.DB.Units
         /// <summary>
         /// Built from Distance.ZERO, so Distance's static fields are initialized before this one.
         /// </summary>
-        public static readonly Altitude ZERO = new Altitude((Length)Distance.ZERO);
+        public static readonly Altitude ZERO = new Altitude(Distance.ZERO);
         /// <summary>
         /// Altitude compares at 0.1 ft, much finer than the 0.01 NM used for Distance.
         /// </summary>
@@ -156,7 +156,7 @@ namespace DCSMP.DB.Units
         }
 
         public Altitude()
-            : this((Length)ZERO) {}
+            : this(ZERO) {}
 
         public Altitude(Length v)
             : this(v.getInDefaultUnit(), Length.DefaultUnit) {}
@@ -185,12 +185,12 @@ namespace DCSMP.DB.Units
         /// </summary>
         public static Altitude operator+(Altitude a, Distance b)
         {
-            return new Altitude((Length)((Length)a + b));
+            return new Altitude((Length)a + b);
         }
 
         public static Altitude operator+(Distance a, Altitude b)
         {
-            return new Altitude((Length)(a + (Length)b));
+            return new Altitude(a + (Length)b);
         }
 
         public static Altitude operator-(Altitude a, Altitude b)
@@ -200,7 +200,7 @@ namespace DCSMP.DB.Units
 
         public static Altitude operator-(Altitude a, Distance b)
         {
-            return new Altitude((Length)((Length)a - b));
+            return new Altitude((Length)a - b);
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace DCSMP.DB.Units
         }
 
         public Distance()
-            : this((Length)ZERO) {}
+            : this(ZERO) {}
 
         public Distance(Length v)
             : this(v.getInDefaultUnit(), Length.DefaultUnit) {}

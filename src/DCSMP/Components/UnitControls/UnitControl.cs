@@ -137,7 +137,7 @@ namespace DCSMP.Components.UnitControls
         {
             // No unit selected means nothing to convert.
             if (!this.SelectedUnit.HasValue) { return; }
-            U u = (U)this.SelectedUnit.Value;
+            U u = this.SelectedUnit.Value;
             double OldMin = this.PART_UpDown.MinValue;
             double OldMax = this.PART_UpDown.MaxValue;
             // The range is opened fully so UnitChanging can set min and max in any order; e.g.
