@@ -776,7 +776,7 @@ namespace DCSMP.Model
             ExtraPropertiesDef[name] = defaultval;
         }
 
-        private static void ClerarExtraProperties(string name, Object defaultval)
+        private static void ClearExtraProperties(string name, Object defaultval)
         {   
             ExtraPropertiesDef.Clear();
         }

@@ -9,7 +9,7 @@ namespace DCSMP.Model
 	 */
 	public class Utils
 	{
-		private const double KPH_TO_KNOTS = 1.943844_4924406;
+		private const double MS_TO_KNOTS = 1.9438444924406;
 		private const double PASCAL_TO_INHG = 1.0 / 3386.389;
 		private const double ZERO_K = -273.15;
 
@@ -43,7 +43,7 @@ namespace DCSMP.Model
 		/// Static fields initialize in textual order, so AirTable and the constants above must stay
 		/// declared before these derived fields.
 		/// </summary>
-		private static readonly double CS0_kts = SpeedOfSound(TStandard_0ft_K) * KPH_TO_KNOTS;
+		private static readonly double CS0_kts = SpeedOfSound(TStandard_0ft_K) * MS_TO_KNOTS;
 
 		private static readonly double P0_pascal = Pressure(0, -1);
 		private static readonly double P0_inhg = P0_pascal * PASCAL_TO_INHG;
@@ -203,7 +203,7 @@ namespace DCSMP.Model
 		{
 			double mach = GetMach(cas_kts, alt_ft, qnh_inhg);
 			double soundspeed = SpeedOfSound(oat_C - ZERO_K);
-			return mach * soundspeed * KPH_TO_KNOTS;
+			return mach * soundspeed * MS_TO_KNOTS;
 		}
 
         public static double GetMachFromTAS(Speed tas, Temperature AirTemp)

@@ -79,7 +79,7 @@ namespace DCSMPControls.Components
                 typeof(string),
                 typeof(MeteoControl),
                 new FrameworkPropertyMetadata(WindLayer.ZERO.ToString(), WindLayersChangedCallback),
-                ValidateWindDirCallback);
+                ValidateWindLayersCallback);
 
         [Browsable(true)]
         public string WindLayers
@@ -98,7 +98,7 @@ namespace DCSMPControls.Components
         /// The default, WindLayer.ZERO.ToString(), must also parse, since WPF validates defaults at
         /// registration.
         /// </summary>
-        private static bool ValidateWindDirCallback(object value)
+        private static bool ValidateWindLayersCallback(object value)
         {
             try
             {
