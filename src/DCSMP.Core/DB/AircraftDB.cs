@@ -358,11 +358,11 @@ namespace DCSMP.DB
                     : new Weight((double) s.Attribute("AmmoWeightLbs"), WeightUnit.lb);
                 Units = s.Attribute("Units") == null ? 1 : (int) s.Attribute("Units");
                 Rounds = s.Attribute("Rounds") == null ? 1 : (int) s.Attribute("Rounds");
-                // Gallons become pounds at 6.8 lb per gallon, so 300 gal gives about 2040 lb. The
-                // float literal widens to slightly above 6.8, so results carry a tiny excess.
+                // Gallons become pounds at 6.8 lb per gallon, so 300 gal gives about 2040 lb.
+                // JP5_GAL_TO_LB is slightly above 6.8, so results carry a tiny excess.
                 FuelCapacity = s.Attribute("FuelGal") == null
                     ? Weight.ZERO
-                    : new Weight((double) s.Attribute("FuelGal") * 6.8f, WeightUnit.lb);
+                    : new Weight((double) s.Attribute("FuelGal") * Loadout.JP5_GAL_TO_LB, WeightUnit.lb);
                 // Stations is required, because a missing attribute gives a null string and Split
                 // then throws. Ids are split on commas without trimming, so spaces become part of
                 // an id.
@@ -437,7 +437,7 @@ namespace DCSMP.DB
                 this.Aircraft = ac;
                 Id = (String) t.Attribute(@"Id");
                 Description = (String) t.Attribute(@"Description");
-                Capacity = new Weight((double) t.Attribute(@"Capacity") * 6.8f, WeightUnit.lb);
+                Capacity = new Weight((double) t.Attribute(@"Capacity") * Loadout.JP5_GAL_TO_LB, WeightUnit.lb);
                 PositionX = new Distance((double) t.Attribute(@"PositionX"), LengthUnit.m);
             }
 

@@ -261,7 +261,7 @@ namespace DCSMP.Model
         public Altitude GetPressAlt(Altitude alt)
         {
             // Adds 1000 ft for each inHg that QNH is below standard pressure.
-            return alt + new Altitude((1000 * (29.92 - QNH.getInUnit(PressureUnit.inHg))), LengthUnit.ft);
+            return alt + new Altitude((1000 * (Pressure.STANDARD.getInUnit(PressureUnit.inHg) - QNH.getInUnit(PressureUnit.inHg))), LengthUnit.ft);
         }
 
         protected void OnMeteoChanged(string name)

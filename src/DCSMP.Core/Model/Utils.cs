@@ -310,8 +310,7 @@ namespace DCSMP.Model
 		private static double Gravity(double Z_m)
 		{
 			double r = 6356766; // earth radius
-			double g0 = 9.80665;// gravity on o m
-			return g0 * Math.Pow(1 + Z_m / r, -2);
+			return G * Math.Pow(1 + Z_m / r, -2);
 		}
 
 		public static bool CheckObjectEquals(object a, object b)
