@@ -366,13 +366,13 @@ namespace DCSMP.DB
                 // Stations is required, because a missing attribute gives a null string and Split
                 // then throws. Ids are split on commas without trimming, so spaces become part of
                 // an id.
-                Stations = ((String) s.Attribute(@"Stations")).Split(',').Select(pid => pid);
+                Stations = ((String) s.Attribute(@"Stations")).Split(',');
 
                 // Launcher ids are kept until MergeLaunchers can resolve them against the complete
                 // Stores dictionary.
                 launchersId = s.Attribute("Launchers") == null
                     ? null
-                    : ((String) s.Attribute(@"Launchers")).Split(',').Select(ls => ls);
+                    : ((String) s.Attribute(@"Launchers")).Split(',');
                 // An absent attribute means visible. Otherwise only a case-insensitive "true"
                 // makes the store visible.
                 Visible = s.Attribute("Visible") == null || ((string) s.Attribute("Visible")).ToUpper().Equals("TRUE");

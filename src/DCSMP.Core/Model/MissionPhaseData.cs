@@ -39,10 +39,9 @@ namespace DCSMP.Model
                 // The token value is itself serialized JSON, which is why it is parsed a second
                 // time here.
                 EnumTV v = (EnumTV)serializer.Deserialize(new StringReader(s), typeof(EnumTV));
-                Type tp = null;
                 // Type.GetType only searches the calling assembly and mscorlib without an
                 // assembly-qualified name, so the loaded assemblies are tried next.
-                tp = Type.GetType(v.tp);
+                Type tp = Type.GetType(v.tp);
                 if (tp == null)
                 {
                     foreach( Assembly a in DCSMP.Applications.MissionPlanner.MissionPlanner.GetAssemblies())

@@ -125,13 +125,12 @@ namespace DCSMP.Model
 		// return air density ratio
 		public static double GetDensityRatio(double qnh_pa, double ind_alt_m, double temp_C)
 		{
-			double p0 = Pressure(0, -1);
 			double tISA = temp_C - ZERO_K;
 			// The QNH offset from standard sea-level pressure is added as a constant pressure
 			// shift at every altitude, not scaled with height.
 			double pISA = qnh_pa - P0_pascal;
 			double palt = Pressure(ind_alt_m, -1) + pISA; //add the pressure
-			double density_0 = Density(TStandard_0ft_K, p0);
+			double density_0 = Density(TStandard_0ft_K, P0_pascal);
 			double density = Density(tISA, palt);
 			return density / density_0;
 		}

@@ -40,8 +40,7 @@ namespace DCSMP.Applications.MissionPlanner
 		{
 			AircraftId = acid;
 
-			var md = new MissionData();
-			State = new MPState(acid, md);
+			State = new MPState(acid, new MissionData());
 			State.MissionData.MissionDataChanged += MissionData_MissionDataChanged;
 			State.MissionData.ListChanged += MissionData_ListChanged;
 		}
@@ -304,8 +303,7 @@ namespace DCSMP.Applications.MissionPlanner
 				// run recalc
 				try
 				{
-					var v = AircraftRecalc(i);
-					if (!v)
+					if (!AircraftRecalc(i))
 						return false;
 
 				}
@@ -522,8 +520,7 @@ namespace DCSMP.Applications.MissionPlanner
 					di += o.Drag;
 				}
 			}
-			var count = s.MunitionsLoaded;
-			di += s.Ordnance.AmmoDrag * count;
+			di += s.Ordnance.AmmoDrag * s.MunitionsLoaded;
 
 			return di;
 		}
@@ -548,8 +545,7 @@ namespace DCSMP.Applications.MissionPlanner
 					w += o.Weight;
 				}
 			}
-			var count = sl.MunitionsLoaded;
-			w += sl.Ordnance.AmmoWeight * count;
+			w += sl.Ordnance.AmmoWeight * sl.MunitionsLoaded;
 			return w;
 		}
 
