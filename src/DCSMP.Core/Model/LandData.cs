@@ -67,8 +67,8 @@ namespace DCSMP.Model
             }
             set
             {
-                // Uses the == operator of Altitude; with no overload that is a reference test, and
-                // an equal new value would still notify.
+                // Uses the == operator of the unit types, which compares the stored values, so an
+                // equal new value raises no notice.
                 if (this._RwyElevation == value)
                     return;
 

@@ -344,7 +344,7 @@ namespace DCSMP.Model
         }
         [JsonIgnore]
         private Speed _TAS;
-        // #NOTE# None of the computed speeds are saved
+        // None of the computed speeds are saved
         [JsonIgnore]
         public Speed DestTAS
         {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace DCSMP.DB.Units
 {
     /// <summary>
-    /// Pressure unit choices; no value type here converts between them.
+    /// Pressure unit choices; Pressure converts between them.
     /// </summary>
     [TypeConverter(typeof(EnumTypeConverter))]
     public enum PressureUnit

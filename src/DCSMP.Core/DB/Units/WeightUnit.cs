@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace DCSMP.DB.Units
 {
     /// <summary>
-    /// Weight unit choices; no value type here converts between them.
+    /// Weight unit choices; Weight converts between them.
     /// </summary>
     [TypeConverter(typeof(EnumTypeConverter))]
     public enum WeightUnit

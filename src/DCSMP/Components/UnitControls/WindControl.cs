@@ -35,7 +35,7 @@ namespace DCSMP.Components.UnitControls
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Wrapper for the WindDirProperty
+        /// Wrapper for the DirectionProperty
         /// </summary>
         [Browsable(true)]
         public int Direction
@@ -45,7 +45,7 @@ namespace DCSMP.Components.UnitControls
         }
 
         /// <summary>
-        /// Callback used for the WindDirProperty
+        /// Callback used for the DirectionProperty
         /// </summary>
         /// <param name="d">The DependencyObject</param>
         /// <param name="e">The event</param>
@@ -69,7 +69,7 @@ namespace DCSMP.Components.UnitControls
         }
 
         /// <summary>
-        /// Validation callback for WindDirProperty
+        /// Validation callback for DirectionProperty
         /// </summary>
         /// <param name="value">The value to test</param>
         /// <returns>
@@ -114,7 +114,7 @@ namespace DCSMP.Components.UnitControls
         }
 
         /// <summary>
-        /// Wrapper for the WindStrengthProperty
+        /// Wrapper for the SpeedProperty
         /// </summary>
         [Browsable(true)]
         public Speed Speed
@@ -124,7 +124,7 @@ namespace DCSMP.Components.UnitControls
         }
 
         /// <summary>
-        /// Callback used for the WindStrengthProperty
+        /// Callback used for the SpeedProperty
         /// </summary>
         /// <param name="d">The DependencyObject</param>
         /// <param name="e">The event</param>
@@ -144,7 +144,7 @@ namespace DCSMP.Components.UnitControls
         }
 
         /// <summary>
-        /// Validation callback for WindStrengthProperty
+        /// Validation callback for SpeedProperty
         /// </summary>
         /// <param name="value">The value to test</param>
         /// <returns>
@@ -178,7 +178,7 @@ namespace DCSMP.Components.UnitControls
         #endregion
 
         /// <summary>
-        /// the dependency property for WindDirProperty
+        /// the dependency property for DirectionProperty
         /// </summary>
         public readonly static DependencyProperty DirectionProperty = DependencyProperty.Register("Direction", typeof(int), typeof(WindControl),
             new FrameworkPropertyMetadata(360, new PropertyChangedCallback(WindDirChangedCallback), new CoerceValueCallback(CoerceDirCallback)),
@@ -190,7 +190,7 @@ namespace DCSMP.Components.UnitControls
         public const string DIRECTION_PROPERTY = "Direction";
 
         /// <summary>
-        /// the dependency property for WindStrengthProperty
+        /// the dependency property for SpeedProperty
         /// </summary>
         public readonly static DependencyProperty SpeedProperty = DependencyProperty.Register("Speed", typeof(Speed), typeof(WindControl),
             new FrameworkPropertyMetadata(Speed.ZERO, new PropertyChangedCallback(SpeedChangedCallback), new CoerceValueCallback(CoerceSpeedCallback)),
