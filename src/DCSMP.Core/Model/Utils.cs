@@ -166,11 +166,11 @@ namespace DCSMP.Model
 			return da;
 		}
 
-		private static double GetCASKts(double tas_any, double alt_m, double qnh_pa, double oat_c)
+		private static double GetCASKts(double tas_kts, double alt_m, double qnh_pa, double oat_c)
 		{
 			double delta = GetDensityRatio(qnh_pa, alt_m, oat_c);//density ratio
 			double sigma = Math.Sqrt(1 / delta); // density correction factor to convert between EAS and TAS at altitude
-			double eas = tas_any / sigma;
+			double eas = tas_kts / sigma;
 			return eas;
 		}
 
