@@ -125,13 +125,13 @@ namespace DCSMP.Model
 		// return air density ratio
 		public static double GetDensityRatio(double qnh_pa, double ind_alt_m, double temp_C)
 		{
-			double tISA = temp_C - ZERO_K;
+			double temp_K = temp_C - ZERO_K;
 			// The QNH offset from standard sea-level pressure is added as a constant pressure
 			// shift at every altitude, not scaled with height.
-			double pISA = qnh_pa - P0_pascal;
-			double palt = Pressure(ind_alt_m, -1) + pISA; //add the pressure
+			double qnh_offset_pa = qnh_pa - P0_pascal;
+			double p_pa = Pressure(ind_alt_m, -1) + qnh_offset_pa; //add the pressure
 			double density_0 = Density(TStandard_0ft_K, P0_pascal);
-			double density = Density(tISA, palt);
+			double density = Density(temp_K, p_pa);
 			return density / density_0;
 		}
 
@@ -168,9 +168,9 @@ namespace DCSMP.Model
 
 		private static double GetCASKts(double tas_kts, double alt_m, double qnh_pa, double oat_c)
 		{
-			double delta = GetDensityRatio(qnh_pa, alt_m, oat_c);//density ratio
-			double sigma = Math.Sqrt(1 / delta); // density correction factor to convert between EAS and TAS at altitude
-			double eas = tas_kts / sigma;
+			double density_ratio = GetDensityRatio(qnh_pa, alt_m, oat_c);
+			double correction = Math.Sqrt(1 / density_ratio); // density correction factor to convert between EAS and TAS at altitude
+			double eas = tas_kts / correction;
 			return eas;
 		}
 
@@ -179,10 +179,10 @@ namespace DCSMP.Model
 			double palt_ft = GetPAFromIndicated(alt_ft, qnh_inhg);
 			// The pressure at the pressure altitude is taken from the standard-atmosphere power
 			// law in inHg, not from the AirTable layers.
-			double pi_prev = P0_inhg * Math.Pow((1 - (6.8755856 / 1000000) * palt_ft), 5.2558797);
-			double delta_P = cas_kts / CS0_kts;
-			double pcr = P0_inhg * (Math.Pow(1 + 0.2 * delta_P * delta_P, 1.4 / (1.4 - 1)) - 1);
-			double m_next = Math.Sqrt(5 * (Math.Pow(pcr / pi_prev + 1, (1.4 - 1) / 1.4) - 1));
+			double p_inhg = P0_inhg * Math.Pow((1 - (6.8755856 / 1000000) * palt_ft), 5.2558797);
+			double cas_ratio = cas_kts / CS0_kts;
+			double qc_inhg = P0_inhg * (Math.Pow(1 + 0.2 * cas_ratio * cas_ratio, 1.4 / (1.4 - 1)) - 1);
+			double m_next = Math.Sqrt(5 * (Math.Pow(qc_inhg / p_inhg + 1, (1.4 - 1) / 1.4) - 1));
 			// The subsonic relation only holds below Mach 1, so above it the estimate is refined
 			// by iteration until successive values differ by no more than 0.01.
 			if (m_next > 1)
@@ -190,7 +190,7 @@ namespace DCSMP.Model
 				double epsilon = m_next;
 				while (Math.Abs(epsilon) > 0.01)
 				{
-					double m_corr = 0.881285 * Math.Sqrt((pcr / pi_prev + 1) * Math.Pow(1 - 1 / (7 * m_next * m_next), 2.5));
+					double m_corr = 0.881285 * Math.Sqrt((qc_inhg / p_inhg + 1) * Math.Pow(1 - 1 / (7 * m_next * m_next), 2.5));
 					epsilon = m_corr - m_next;
 					m_next = m_corr;
 				}
@@ -334,8 +334,8 @@ namespace DCSMP.Model
 			double kts = tas.getInUnit(SpeedUnit.kts);
 			// Example: 11.23 * tan(30°) ≈ 6.48 is the divisor, and a bank of 0° makes the tangent
 			// zero and the radius infinite.
-			double ratio = (kts * kts) / (11.23 * Math.Tan(bank_deg * Math.PI / 180));
-			return new Length(ratio, LengthUnit.ft);
+			double r_ft = (kts * kts) / (11.23 * Math.Tan(bank_deg * Math.PI / 180));
+			return new Length(r_ft, LengthUnit.ft);
 		}
 		public static double RateOfTurn_DegS(Speed tas, double bank_deg)
         {
