@@ -561,7 +561,7 @@ namespace DCSMP.Applications.MissionPlanner
 			Weight ordn = Weight.ZERO;
 
 			// ZFW and asymmetric quantity
-			double acASQ = 0;
+			double asymmetric = 0;
 			MissionPhaseData mpd = this.State.MissionData[mpidx];
 			foreach (var s in this.State.ThisAircraft.Stations.Values)
 			{
@@ -571,18 +571,18 @@ namespace DCSMP.Applications.MissionPlanner
 				fuel += wf;
 				// Asymmetric is a moment in lb·ft: 500 lb at 2 ft adds 1000. Station fuel counts
 				// as fuel, not in ZFW.
-				acASQ += (wo + wf).getInUnit(WeightUnit.lb) * s.PositionX.getInUnit(LengthUnit.ft);
+				asymmetric += (wo + wf).getInUnit(WeightUnit.lb) * s.PositionX.getInUnit(LengthUnit.ft);
 			}
 
 			// sum fuel tank weights
 			foreach (var f in mpd.Loadout.FuelTanks.Values)
 			{
 				fuel += f.FuelQty;
-				acASQ += f.FuelQty.getInUnit(WeightUnit.lb) * f.FuelTank.PositionX.getInUnit(LengthUnit.ft);
+				asymmetric += f.FuelQty.getInUnit(WeightUnit.lb) * f.FuelTank.PositionX.getInUnit(LengthUnit.ft);
 			}
 
 			w.Stores = ordn;
-			w.Asymmetric = acASQ;
+			w.Asymmetric = asymmetric;
 			w.Fuel = fuel;
 			w.ZFW = this.State.ThisAircraft.Weight + ordn;
 			w.GW = w.ZFW + fuel;
