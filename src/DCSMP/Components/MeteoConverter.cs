@@ -32,18 +32,18 @@ namespace DCSMP.Components
             // The plane name passed as converter parameter picks the aircraft whose default units
             // decide how QNH and ground temperature are written and read back.
             DB.AircraftDB.Aircraft aircraft = DB.AircraftDB.AllAircrafts[planeName];
-            double val1 = meteo.QNH.getInUnit(aircraft.DefaultPressureUnit);
+            double qnh = meteo.QNH.getInUnit(aircraft.DefaultPressureUnit);
             // Inches of mercury keep two decimals, e.g. 29.92; other pressure units are cut to
             // whole numbers by the int cast, e.g. 1013.7 shows as 1013. Numbers are written with a
             // dot whatever the UI culture, as ConvertBack reads them.
             if (aircraft.DefaultPressureUnit == DB.Units.PressureUnit.inHg)
             {
                 // Ground temperature is truncated toward zero, so -3.7 shows as -3.
-                return string.Format(CultureInfo.InvariantCulture, "QNH:{0:0.00} GT:{1} Wind:\"{2}\"", val1, (int)meteo.GroundTemp.getInUnit(aircraft.DefaultTemperatureUnit), meteo.WindLayers);
+                return string.Format(CultureInfo.InvariantCulture, "QNH:{0:0.00} GT:{1} Wind:\"{2}\"", qnh, (int)meteo.GroundTemp.getInUnit(aircraft.DefaultTemperatureUnit), meteo.WindLayers);
             }
             else
             {
-                return string.Format(CultureInfo.InvariantCulture, "QNH:{0} GT:{1} Wind:\"{2}\"", (int)val1, (int)meteo.GroundTemp.getInUnit(aircraft.DefaultTemperatureUnit), meteo.WindLayers);
+                return string.Format(CultureInfo.InvariantCulture, "QNH:{0} GT:{1} Wind:\"{2}\"", (int)qnh, (int)meteo.GroundTemp.getInUnit(aircraft.DefaultTemperatureUnit), meteo.WindLayers);
             }
 
         }
