@@ -58,7 +58,7 @@ namespace DCSMP.Components.UnitControls
         /// <returns></returns>
         protected override bool UnitChanging(DCSMP.DB.Units.SpeedUnit unit)
         {
-            // Knots allow up to 3000, km/h and mph up to 1000. A unit not listed keeps the current
+            // Knots allow up to 3000, km/h and m/s up to 1000. A unit not listed keeps the current
             // limits.
             switch (unit)
             {
