@@ -56,10 +56,11 @@ namespace DCSMP.Tests
             leg.DestAltitude = new Altitude(20000, LengthUnit.ft);
             Assert.Equal(string.Format("M{0:0.00}", Utils.GetMachFromTAS(leg.DestTAS, leg.OAT)), leg.PhaseSpeed);
 
+            string mach = leg.PhaseSpeed;
             leg.Meteo.GroundTemp = new Temperature(35, TemperatureUnit.C);
-            Speed tas = Utils.GetTAS(leg.DestSpeed, leg.DestAltitude, leg.Meteo.QNH, leg.OAT);
+            Speed tas = Utils.GetTASFromMach(double.Parse(mach.Substring(1)), leg.OAT);
             Assert.Equal(tas.getInUnit(SpeedUnit.kts), leg.DestTAS.getInUnit(SpeedUnit.kts), 6);
-            Assert.Equal(string.Format("M{0:0.00}", Utils.GetMachFromTAS(leg.DestTAS, leg.OAT)), leg.PhaseSpeed);
+            Assert.Equal(mach, leg.PhaseSpeed);
         }
 
         [Fact]

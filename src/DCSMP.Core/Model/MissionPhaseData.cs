@@ -808,12 +808,12 @@ namespace DCSMP.Model
             OnPropertyChanged(PropertyNames.Meteo);
             // A weather change alters the temperature and wind, so the derived speed and wind
             // displays are told to refresh. Wind does not enter TAS, and WindLayers is announced
-            // on every assignment, so only a QNH or ground temperature change derives TAS and the
-            // phase speed again from the CAS.
-            if (e.PropertyName != "WindLayers")
+            // on every assignment, so only a QNH or ground temperature change works the speeds out
+            // again from PhaseSpeed, as a load does, keeping an entered Mach; the Mach path reads
+            // OAT, so this waits until the altitude and the ground temperature are known.
+            if (e.PropertyName != "WindLayers" && DestAltitude != null && Meteo.GroundTemp != null)
             {
-                CalcTASFromCAS();
-                CalcPhaseSpeed();
+                CalcFromPhaseSpeed();
             }
             OnPropertyChanged(PropertyNames.PhaseSpeed);
             OnPropertyChanged(PropertyNames.HeadWind);
